@@ -189,9 +189,7 @@ namespace UnityEngine {
 
 	// Nothing is drawn, so keywords change nothing.
 	public class Material {
-		Dictionary<string, Color> colors = new();
-		public Material() { }
-		public Material(Material source) { colors = new(source.colors); }
+		internal Dictionary<string, Color> colors = new();
 		public void EnableKeyword(string keyword) { }
 		public Color GetColor(string name) => colors.GetValueOrDefault(name);
 		public void SetColor(string name, Color color) => colors[name] = color;
@@ -200,7 +198,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public Material sharedMaterial;
 		Material ownMaterial;
-		public Material material => ownMaterial ??= new(sharedMaterial);
+		public Material material => ownMaterial ??= new() { colors = new(sharedMaterial.colors) };
 	}
 
 	// Looks straight down; the 800x600 screen shows 10 world units above and below its middle.
@@ -214,15 +212,10 @@ namespace UnityEngine {
 		internal static HashSet<GameObject> doomed = new();
 		static HashSet<(Collider, Collider)> touching = new();
 
-		// Calls a script's message, unless a scene load has taken its object out of the running scene.
+		// Skips what a scene load took out of the running scene.
 		internal static void Send(Component c, string message, params object[] args) {
 			if (live.Contains(c.gameObject))
 				c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(c, args);
-		}
-
-		static void SendAll(string message, params Collider[] pair) {
-			foreach (var b in pair[0].gameObject.components.OfType<MonoBehaviour>().ToList())
-				Send(b, message, pair[1]);
 		}
 
 		public static void Step() {
@@ -243,8 +236,9 @@ namespace UnityEngine {
 						continue;
 					var message = touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
 					now.Add((a, b));
-					SendAll(message, a, b);
-					SendAll(message, b, a);
+					foreach (var (self, other) in new[] { (a, b), (b, a) })
+						foreach (var script in self.gameObject.components.OfType<MonoBehaviour>().ToList())
+							Send(script, message, other);
 				}
 			touching = now;
 			foreach (var b in Object.FindObjectsOfType<MonoBehaviour>())
