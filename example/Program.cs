@@ -28,7 +28,6 @@ public static class Game {
 	}
 
 	static void AddPlayer(GameObject g, GameObject explosionPrefab) {
-		g.AddComponent<Collider>();
 		var player = g.AddComponent<Player>();
 		player.body = g.AddComponent<Rigidbody>();
 		player.debugWeaponThing = Make("Weapon indicator", g.transform, g.transform.position).transform;
@@ -54,7 +53,7 @@ public static class Game {
 		var level = new GameObject("Game");
 		var man = level.AddComponent<GameManager>();
 		man.level = level.transform;
-		man.playerPrefab = new GameObject("Player");
+		man.playerPrefab = Make("Player", null, Vector3.zero, 0.5f);
 		AddPlayer(man.playerPrefab, explosion);
 		var hime = Make("Hime", level.transform, Vector3.zero, 0.5f);
 		man.himeHealth = AddHealth(hime, Health.Team.Player);
@@ -67,7 +66,7 @@ public static class Game {
 		man.spawnRect = Make("Respawn bar", level.transform, Vector3.zero).AddComponent<RectTransform>();
 		Make("Camera", level.transform, new Vector3(0, 20, 0)).AddComponent<Camera>();
 		man.playerSpawnPoint = Make("Spawn point", level.transform, new Vector3(0, 0, -3)).transform;
-		AddPlayer(Make("Player", level.transform, man.playerSpawnPoint.position), explosion);
+		AddPlayer(Make("Player", level.transform, man.playerSpawnPoint.position, 0.5f), explosion);
 		Make("Enemy spawner", level.transform, new Vector3(10, 0, 0)).AddComponent<EnemySpawner>().spawnPrefab = enemy;
 
 		SceneManager.scenes["Game"] = level;
