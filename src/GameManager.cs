@@ -66,15 +66,9 @@ public class GameManager : MonoBehaviour {
 			SceneManager.LoadScene ("Game", LoadSceneMode.Single);
 		}
 
-		// Exit game on esc
-		if (Input.GetKeyDown (KeyCode.Escape)) 
-		{
-			Application.Quit();
-		}
-
 	}
 
-	// Update is called once per frame for UI stuff
+	// Update is called once per frame for UI stuff and the quit key
 	void Update () {
 		// Set global health rect value
 		var mainHealthPercent = Mathf.Max(0, himeHealth.health/himeHealth.maxHealth);
@@ -99,6 +93,12 @@ public class GameManager : MonoBehaviour {
 			// Game over is only ever set here and never cleared; the scene reload is what restarts
 			// play.
 			gameOver = true;
+		}
+
+		// Exit game on esc
+		if (Input.GetKeyDown (KeyCode.Escape)) 
+		{
+			Application.Quit();
 		}
 	}
 

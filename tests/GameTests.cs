@@ -142,7 +142,7 @@ public class GameTests {
 		var quit = false;
 		Application.quitting += () => quit = true;
 		Input.keysDown.Add(KeyCode.Escape);
-		Run(1);
+		PlayerLoop.Frame();
 		Input.keysDown.Clear();
 		Assert.True(quit);
 	}

@@ -241,11 +241,16 @@ namespace UnityEngine {
 							Send(script, message, other);
 				}
 			touching = now;
-			foreach (var b in Object.FindObjectsOfType<MonoBehaviour>())
-				Send(b, "Update");
+			Frame();
 			foreach (var g in doomed)
 				live.RemoveAll(Object.Tree(g).Contains);
 			doomed.Clear();
+		}
+
+		// A rendered frame; at high frame rates most of them hold no fixed step.
+		public static void Frame() {
+			foreach (var b in Object.FindObjectsOfType<MonoBehaviour>())
+				Send(b, "Update");
 		}
 	}
 }
