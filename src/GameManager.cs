@@ -35,7 +35,7 @@ public class GameManager : MonoBehaviour {
 		mainHealthRenderer.material.EnableKeyword("_EMISSION");
 		// The starting colour is kept so each frame scales from the full value rather than
 		// compounding earlier dimming.
-		startEmission = mainHealthRenderer.material.GetColor(("_EmissionColor"));
+		startEmission = mainHealthRenderer.material.GetColor("_EmissionColor");
 	}
 
 	// Use this for initialization
